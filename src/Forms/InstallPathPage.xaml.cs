@@ -51,6 +51,9 @@ namespace InstHostWpf.Forms
 
         private void ConfirmButton_Click(object sender, RoutedEventArgs e)
         {
+            // A folder that does not exist yet is created here; for any other state this does nothing.
+            service.CreateFolder();
+
             // Reads the path from the validation service, not from the text box, so the stored
             // path is the one that was last validated.
             InstructionLoader.GetInstance().ChoosenPath = service.Path;

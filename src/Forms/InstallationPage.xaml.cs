@@ -285,7 +285,7 @@ namespace InstHostWpf.Forms
                 ProductDescription description = product.ProductDescription;
                 productInfoLabel.Text = String.Format(Res.title4, description.Name, description.Locale, description.Version);
 
-                // Install takes its path from the validation service and repair from
+                // Install takes its path from the validation service, reinstall and repair from
                 // InstructionLoader; uninstall sets no InstallPath.
                 switch (product.Status)
                 {
@@ -294,6 +294,7 @@ namespace InstHostWpf.Forms
                         uninstallMode = false;
                         break;
 
+                    case ProductInstructionStatusEnum.Reinstall:
                     case ProductInstructionStatusEnum.Repair:
                         InstallPath = InstructionLoader.GetInstance().ChoosenPath;
                         uninstallMode = false;

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Windows.Controls;
+using InstGlobal;
 using InstHostWpf.Services;
 using SupportLib;
 
@@ -72,9 +73,9 @@ namespace InstHostWpf.Forms
             var license = (Licenses.SelectedItem as ListItemsContainer).License;
             AuthorizationService.GetInstance().GetLicenses(license);
 
-            // Any result other than Success opens a retryable error page that returns to this
+            // Any result other than None opens a retryable error page that returns to this
             // page.
-            if (AuthorizationService.GetInstance().ErrorCode == AuthErrors.Success)
+            if (AuthorizationService.GetInstance().ErrorCode == ErrCode.None)
             {
                 control.NextPage(PageName.InstallationPage);
             }

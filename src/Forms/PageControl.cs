@@ -8,21 +8,6 @@ using InstHostWpf.Services;
 
 namespace InstHostWpf.Forms
 {
-    public enum PageName
-    {
-        WelcomePage,
-        SoftwareInspectionPage,
-        InstallPathPage,
-        InstallationPage,
-        SuccessPage,
-        ErrorPage,
-        RegistrationPage,
-        ProductsPage,
-        LoginPage,
-        LicensePage,
-        UninstallOptions,
-    }
-
     public struct MessageStruct
     {
         public string Message { get; set; }

@@ -10,6 +10,7 @@ using InstGlobal;
 using InstHostWpf.Services;
 using InstInterface;
 using SupportLib;
+using UserAuth = InstGlobal.UserAuth;
 using System;
 using System.Threading.Tasks;
 using System.Windows;

@@ -4,6 +4,7 @@ using InstGlobal;
 using InstGlobal.UserAuth;
 using InstHostWpf.Forms;
 using InstInterface;
+using InstResources;
 using SupportLib;
 
 namespace InstHostWpf.Services

@@ -1,6 +1,6 @@
 using InstInterface;
 using InstInterface.Requirements;
-using SupportLib.UserAreaFunctions;
+using SupportLib;
 using System;
 using System.Collections.Generic;
 using System.IO;

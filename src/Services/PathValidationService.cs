@@ -91,7 +91,7 @@ namespace InstHostWpf.Services
                 // Requires at least "X:" plus one more character.
                 if (Path.Length < 3 ||
                     Path[1] != ':' ||
-                    expr.IsMatch(Path))
+                    !expr.IsMatch(Path))
                 {
                     return PathState.Incorrect;
                 }
