@@ -137,9 +137,10 @@ namespace InstHostWpf.Forms
             pages.Add(PageName.InstallPathPage, new InstallPathPage(this));
             pages.Add(PageName.SuccessPage, new SuccessPage(this));
             pages.Add(PageName.ErrorPage, new ErrorPage(this));
-            // In the demo-with-license variant only the registration and demo login pages are
-            // added; ProductsPage, LicensePage and UninstallOptions are then absent, and
-            // navigating to them throws.
+            pages.Add(PageName.ProductsPage, new ProductsPage(this));
+            pages.Add(PageName.UninstallOptions, new UninstallOptions(this));
+            // In the demo-with-license variant the demo login page is added and LicensePage is
+            // not: LoginPageDemo never goes to the licence list.
             if (CurrentProduct.GetCustomParam(Res.L110) == Res.L106) //demo with free license start
             {
                 pages.Add(PageName.RegistrationPage, new RegistrationPageDemo(this));
@@ -149,10 +150,8 @@ namespace InstHostWpf.Forms
             else
             {
                 pages.Add(PageName.RegistrationPage, new RegistrationPageDemo(this));
-                pages.Add(PageName.ProductsPage, new ProductsPage(this));
                 pages.Add(PageName.LoginPage, new LoginPage(this));
                 pages.Add(PageName.LicensePage, new LicensePage(this));
-                pages.Add(PageName.UninstallOptions, new UninstallOptions(this));
             }
         }             
 
