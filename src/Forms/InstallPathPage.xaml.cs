@@ -80,11 +80,13 @@ namespace InstHostWpf.Forms
             {
                 // FolderBrowserDialog comes from Windows Forms, which is why DialogResult here is
                 // the WinForms enum.
-                FolderBrowserDialog dialog = new FolderBrowserDialog();
-                dialog.Description = Res.message0;
-                if (dialog.ShowDialog() == DialogResult.OK)
+                using (FolderBrowserDialog dialog = new FolderBrowserDialog())
                 {
-                    PathLabel.Text = dialog.SelectedPath;
+                    dialog.Description = Res.message0;
+                    if (dialog.ShowDialog() == DialogResult.OK)
+                    {
+                        PathLabel.Text = dialog.SelectedPath;
+                    }
                 }
             }
             catch (Exception ex)

@@ -33,6 +33,11 @@ namespace InstHostWpf.Forms
         private string reverseType;
         private bool uninstallMode;
         private Thread installThread;
+        /// <summary>
+        /// Reset by Pause and set by Continue; the install thread waits on it at its next progress
+        /// report, so it is never stopped while it holds a lock.
+        /// </summary>
+        private readonly ManualResetEvent notPaused = new ManualResetEvent(true);
 
         public InstallationPage()
         {
@@ -62,6 +67,7 @@ namespace InstHostWpf.Forms
         public void DoWork()
         {
             product = InstructionLoader.GetInstance().product;
+            RegistryKey userApplication = null;
 
             try
             {
@@ -69,13 +75,13 @@ namespace InstHostWpf.Forms
                 // each version gets its own key.
                 string productInfo = String.Format(@"Software\{0}\{1}\{2}\{3}", product.ProductDescription.Manufacturer, product.ProductDescription.Locale, product.ProductDescription.Name, product.ProductDescription.Version);
 
-                RegistryKey userApplication = Registry.CurrentUser.OpenSubKey(productInfo, true);
+                userApplication = Registry.CurrentUser.OpenSubKey(productInfo, true);
 
                 // user software didn't changed if we uninstalling software
                 if (uninstallMode)
                 {
-                    // In uninstall mode the key is not opened for writing here; userApplication
-                    // may be null and is still closed below.
+                    // In uninstall mode the key is not created here; userApplication may be null,
+                    // and only a key that was opened is closed below.
                     Logger.Write("Данные о ключе удаляются при откате операции. Для этого будет недостаточно прав у программы");
                 }
                 else
@@ -108,15 +114,13 @@ namespace InstHostWpf.Forms
                     {
                         // Repair reopens the key after the actions run because they may have
                         // replaced it.
+                        userApplication.Close();
                         userApplication = Registry.CurrentUser.OpenSubKey(productInfo, true);
                     }
                     userApplication.SetValue("IS_INSTALLED", true);
 
                     ProductShortcut.CreateShortcuts(product, this, product.ProductShortcuts);
                 }
-
-                userApplication.Close();
-                userApplication.Dispose();
             }
             catch (Exception ex)
             {
@@ -134,10 +138,19 @@ namespace InstHostWpf.Forms
                 // cannot be retried.
                 SendErrorMessage(action, ex.Message, isRepeatable: false, exception: ex);
             }
+            finally
+            {
+                userApplication?.Close();
+                userApplication?.Dispose();
+            }
         }
 
         public void ReportProgress(string operationName, int progressState, bool writeToLog = true)
         {
+            if (Thread.CurrentThread == installThread)
+            {
+                notPaused.WaitOne();
+            }
             // BeginInvoke moves the update to the UI thread; progress is reported from the worker
             // thread.
             Dispatcher.BeginInvoke(new Action(
@@ -177,13 +190,13 @@ namespace InstHostWpf.Forms
                         ProductDescription productDescription = product.ProductDescription;
                         productInfoLabel.Text = String.Format(Res.title2,reverseType, productDescription.Name, productDescription.Locale, productDescription.Version);
 
+                        // Saved for InstallProcessDone, which shows it when the failure was not a
+                        // user abort; set before the rollback starts, since it may finish at once.
+                        this.lastErrorMessage = errorMessage;
+
                         // Rollback runs on its own thread so the UI thread is not blocked; its
                         // outcome comes back through InstallProcessDone.
                         new Thread(product.RollbackActions).Start();
-
-                        // Saved for InstallProcessDone, which shows it when the failure was not a
-                        // user abort.
-                        this.lastErrorMessage = errorMessage;
                     }), null);
             }
             catch (Exception ex)
@@ -252,20 +265,14 @@ namespace InstHostWpf.Forms
 
         public void Pause()
         {
-            if (installThread != null)
-            {
-                // Thread.Suspend and Resume are used so the close confirmation can freeze the
-                // install while it is shown.
-                installThread.Suspend();
-            }
+            // The close confirmation freezes the install while it is shown: the install thread
+            // stops at its next progress report until Continue.
+            notPaused.Reset();
         }
 
         public void Continue()
         {
-            if (installThread != null)
-            {
-                installThread.Resume();
-            }
+            notPaused.Set();
         }
 
         public void Prepare(object param = null)

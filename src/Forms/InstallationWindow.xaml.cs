@@ -30,8 +30,8 @@ namespace InstHostWpf.Forms
             catch (Exception ex)
             {
                 Logger.Write("Ошибка при инициализации компоновки.", ex);
-                // A failed setup closes the window; control may stay null, which the Closing
-                // handler dereferences.
+                // A failed setup closes the window; control may stay null, and the Closing
+                // handler then closes without confirmation.
                 Close();
             }
             
@@ -56,8 +56,9 @@ namespace InstHostWpf.Forms
         private void InstallationWindow_Closing(object sender, CancelEventArgs e)
         {
             bool isExit = true;
-            // Closing from the success or error page needs no confirmation.
-            if (control.CurrentPageName != PageName.SuccessPage && control.CurrentPageName != PageName.ErrorPage)
+            // Closing from the success or error page, or before the pages exist, needs no
+            // confirmation.
+            if (control != null && control.CurrentPageName != PageName.SuccessPage && control.CurrentPageName != PageName.ErrorPage)
             {
                 bool isUninstalling = false;
                 if (InstructionLoader.GetInstance().product.Status == ProductInstructionStatusEnum.Uninstall)

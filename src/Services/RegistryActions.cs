@@ -54,12 +54,11 @@ namespace InstHostWpf.Services
 
         public static object GetSubKeyValue(string registryPath, string name)
         {
-            // If the key does not exist, softwareKey is null and GetValue throws
-            // NullReferenceException.
+            // If the key does not exist, softwareKey is null and so is the value returned.
             using (var softwareKey = Registry.CurrentUser.OpenSubKey(registryPath))
             {
-                var temp = softwareKey.GetValue(name);
-                softwareKey.Close();
+                var temp = softwareKey?.GetValue(name);
+                softwareKey?.Close();
                 return temp;
             }
         }

@@ -35,6 +35,10 @@ namespace InstHostWpf.Services
         internal const int TOKEN_QUERY = 0x00000008;
         internal const int TOKEN_ADJUST_PRIVILEGES = 0x00000020;
         internal const string SE_SHUTDOWN_NAME = "SeShutdownPrivilege";
+        /// <summary>
+        /// Shutdown reason: planned, application, installation.
+        /// </summary>
+        internal const uint SHTDN_REASON_PLANNED_INSTALLATION = 0x80040002;
 
         [DllImport("advapi32.dll", SetLastError = true, ExactSpelling = true)]
         internal static extern bool AdjustTokenPrivileges(IntPtr htok, bool disall,
@@ -42,6 +46,9 @@ namespace InstHostWpf.Services
 
         [DllImport("kernel32.dll", ExactSpelling = true)]
         internal static extern IntPtr GetCurrentProcess();
+
+        [DllImport("kernel32.dll", SetLastError = true)]
+        internal static extern bool CloseHandle(IntPtr handle);
 
         [DllImport("advapi32.dll", SetLastError = true, ExactSpelling = true)]
         internal static extern bool OpenProcessToken(IntPtr h, int acc, ref IntPtr phtok);
@@ -56,7 +63,8 @@ namespace InstHostWpf.Services
           string lpMessage,
           int dwTimeout,
           bool bForceAppsClosed,
-          bool bRebootAfterShutdown);
+          bool bRebootAfterShutdown,
+          uint dwReason);
 
         private readonly List<ProductRequirement> requirements = new List<ProductRequirement>(); 
 
@@ -150,7 +158,7 @@ namespace InstHostWpf.Services
                 SetPriv();
                 // Reboots after 10 seconds without forcing apps closed; the installer then exits
                 // itself.
-                InitiateSystemShutdown(null, null, 10, false, true);
+                InitiateSystemShutdown(null, null, 10, false, true, SHTDN_REASON_PLANNED_INSTALLATION);
                 Application.Exit();
             }
         }
@@ -179,6 +187,7 @@ namespace InstHostWpf.Services
                         offStateProducts.SetValue("RestartNeeded", DateTime.Now.ToBinary());
                         offStateProducts.Close();
                     }
+                    run.Close();
                 }
             }
             catch (Exception e)
@@ -199,6 +208,7 @@ namespace InstHostWpf.Services
                     // only as a failing shutdown.
                     LookupPrivilegeValue(null, SE_SHUTDOWN_NAME, ref tmp.Luid);
                     AdjustTokenPrivileges(token, false, ref tmp, 0, IntPtr.Zero, IntPtr.Zero);
+                    CloseHandle(token);
                 }
             }
             catch (Exception e)
