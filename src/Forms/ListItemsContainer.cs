@@ -82,13 +82,13 @@ namespace InstHostWpf.Forms
             switch (Type)
             {
                 case ItemType.Install:
-                    var temp = new InstallGrid();
+                    var installGrid = new InstallGrid();
 
-                    temp.MainGrid.Margin = new Thickness();
-                    this.Height = temp.MainGrid.Height;
-                    temp.ProductName.Content = String.Format(Res.label, Product.Name, Product.Locale, Product.Version);
+                    installGrid.MainGrid.Margin = new Thickness();
+                    this.Height = installGrid.MainGrid.Height;
+                    installGrid.ProductName.Content = String.Format(Res.label, Product.Name, Product.Locale, Product.Version);
 
-                    grid = temp.MainGrid;
+                    grid = installGrid.MainGrid;
                     break;
                 case ItemType.Update:
                     var updateControl = new UpdateControl();

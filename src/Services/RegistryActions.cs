@@ -57,9 +57,9 @@ namespace InstHostWpf.Services
             // If the key does not exist, softwareKey is null and so is the value returned.
             using (var softwareKey = Registry.CurrentUser.OpenSubKey(registryPath))
             {
-                var temp = softwareKey?.GetValue(name);
+                var value = softwareKey?.GetValue(name);
                 softwareKey?.Close();
-                return temp;
+                return value;
             }
         }
     }

@@ -203,11 +203,11 @@ namespace InstHostWpf.Services
                 IntPtr token = IntPtr.Zero;
                 if (OpenProcessToken(GetCurrentProcess(), TOKEN_ADJUST_PRIVILEGES | TOKEN_QUERY, ref token))
                 {
-                    var tmp = new TokPriv1Luid { Count = 1, Attr = SE_PRIVILEGE_ENABLED, Luid = 0 };
+                    var tokenPrivileges = new TokPriv1Luid { Count = 1, Attr = SE_PRIVILEGE_ENABLED, Luid = 0 };
                     // Return values of the token calls are not checked, so a failure here shows up
                     // only as a failing shutdown.
-                    LookupPrivilegeValue(null, SE_SHUTDOWN_NAME, ref tmp.Luid);
-                    AdjustTokenPrivileges(token, false, ref tmp, 0, IntPtr.Zero, IntPtr.Zero);
+                    LookupPrivilegeValue(null, SE_SHUTDOWN_NAME, ref tokenPrivileges.Luid);
+                    AdjustTokenPrivileges(token, false, ref tokenPrivileges, 0, IntPtr.Zero, IntPtr.Zero);
                     CloseHandle(token);
                 }
             }
