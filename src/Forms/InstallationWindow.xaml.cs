@@ -55,7 +55,6 @@ namespace InstHostWpf.Forms
 
         private void InstallationWindow_Closing(object sender, CancelEventArgs e)
         {
-            bool isExit = true;
             // Closing from the success or error page, or before the pages exist, needs no
             // confirmation.
             if (control != null && control.CurrentPageName != PageName.SuccessPage && control.CurrentPageName != PageName.ErrorPage)
@@ -73,7 +72,7 @@ namespace InstHostWpf.Forms
                 control.CurrentPage.Pause();
                 bool? dialogResult = confirm.ShowDialog();
                 // A true result confirms exit; false or null cancels the close.
-                if (dialogResult == isExit)
+                if (dialogResult == true)
                 {
                     InstallationPage page = control.CurrentPage as InstallationPage;
                     // During install or repair on the installation page the window stays open;

@@ -102,7 +102,7 @@ namespace InstHostWpf.Forms
         {
             // A zero TimeSpan closes the splash screen at once; when no splash is passed, nothing
             // is closed.
-            splash?.Close(new TimeSpan(0, 0, 0));
+            splash?.Close(TimeSpan.Zero);
         }
 
         /// <summary>

@@ -226,7 +226,7 @@ namespace InstHostWpf.Services
         {
             try
             {
-                var emailValid = new System.Net.Mail.MailAddress(email);
+                new System.Net.Mail.MailAddress(email);
                 return true;
             }
             catch (Exception exception)
